@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Business;
 using System.Web;
-using ComponentPro.Saml.Binding;
-using ComponentPro.Saml2.Metadata;
 using System.Security.Cryptography.X509Certificates;
 using ComponentPro.Saml2;
-using ComponentPro.Saml;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using SeedworkInfrastructure.Efficy.Helpers;
 
 namespace BusinessClient
 {

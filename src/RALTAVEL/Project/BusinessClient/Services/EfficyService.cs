@@ -341,7 +341,7 @@ namespace BusinessClient
             return success;
         }
 
-        public static void WriteAlphaLog(string Action, bool isError, Exception ex = null, string status="")
+        public static void WriteAlphaLog(string Action, bool isError = false, Exception ex = null, string status="")
         {
             string message = "Date : " + DateTime.Now.ToString() + "| ";
             if (isError)
