@@ -5,9 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using System.Web;
 using System.Web.Mvc;
 using System.Xml.Linq;
@@ -44,12 +41,12 @@ namespace Example
 		static int Main()
 		{
 			Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			HttpListener site = Site.Serve(new Dictionary<string, string>
+			{
+				["/"] = "<a href=\"/themes/index/1\">Culture</a> <a href=\"/themes/index/2\">Aides</a> <a href=\"/presentation/contactform/create?type=2\">Contact</a>",
+				["/themes/index/1"] = "<a href=\"/resource/index/100\">Guide</a> <a href=\"/resource/index/101\">Fiche</a> <a href=\"/resource/100/guide-du-patrimoine/\">Guide</a>"
+			}, out string root);
 			Fill(root);
-			HttpListener site = Serve(root);
 
 			BusinessCommon.CurrentCulture = "fr-FR";
 			TempDataDictionary tempData = new TempDataDictionary { ["Attachments"] = new List<BusinessFineUpload> { new BusinessFineUpload { Filename = "plan.pdf" } } };
@@ -130,35 +127,6 @@ namespace Example
 			HttpContext.Current = null;
 			Print(2, "event registration", $"{registered}: event 500 {BusinessEvent.GetEventRegistrationByEvent(12, 500).Status}, {LastMail()}; session 601 {BusinessEvent.GetEventRegistrationByEvent(12, 601).Status}, programme 600 {BusinessEvent.GetEventRegistrationByEvent(12, 600)?.Status}");
 			return 0;
-		}
-
-		static HttpListener Serve(string root)
-		{
-			Dictionary<string, string> pages = new Dictionary<string, string>
-			{
-				["/"] = "<a href=\"/themes/index/1\">Culture</a> <a href=\"/themes/index/2\">Aides</a> <a href=\"/presentation/contactform/create?type=2\">Contact</a>",
-				["/themes/index/1"] = "<a href=\"/resource/index/100\">Guide</a> <a href=\"/resource/index/101\">Fiche</a> <a href=\"/resource/100/guide-du-patrimoine/\">Guide</a>"
-			};
-			HttpListener listener = new HttpListener();
-			listener.Prefixes.Add(root + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					try
-					{
-						HttpListenerContext context = listener.GetContext();
-						pages.TryGetValue(context.Request.Url.AbsolutePath, out string page);
-						byte[] body = Encoding.UTF8.GetBytes(page ?? "");
-						context.Response.StatusCode = page == null ? 404 : 200;
-						context.Response.OutputStream.Write(body, 0, body.Length);
-						context.Response.Close();
-					}
-					catch (Exception) { }
-				}
-			}) { IsBackground = true }.Start();
-			return listener;
 		}
 
 		static void Fill(string root)

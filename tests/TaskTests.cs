@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using Business;
 using Business.Batch;
@@ -24,35 +21,12 @@ namespace Tests
 			Seed.Reset();
 			PlatformData.Resources.Add(new EntityIdea { IdeaId = 5, ThemeId = 1, Url = "/resource/5/guide/", ExtendedProperties = { new ClassExtProp { Key = "guestaccess", Value = "true" } } });
 			PlatformData.Resources.Add(new EntityIdea { IdeaId = 6, ThemeId = 1, Url = "/resource/6/prive/" });
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			string root = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
 			Dictionary<string, string> pages = new Dictionary<string, string>
 			{
 				["/"] = "<a href=\"/themes/index/1\"></a><a href=\"/themes/index/2\"></a><a href=\"/presentation/contactform/create?type=2\"></a>",
 				["/themes/index/1"] = "<a href=\"/resource/index/5\"></a><a href=\"/resource/index/6\"></a><a href=\"/resource/5/guide/\"></a>"
 			};
-			HttpListener listener = new HttpListener();
-			listener.Prefixes.Add(root + "/");
-			listener.Start();
-			Thread server = new Thread(() =>
-			{
-				while (listener.IsListening)
-				{
-					try
-					{
-						HttpListenerContext context = listener.GetContext();
-						pages.TryGetValue(context.Request.Url.AbsolutePath, out string page);
-						byte[] body = Encoding.UTF8.GetBytes(page ?? "");
-						context.Response.StatusCode = page == null ? 404 : 200;
-						context.Response.OutputStream.Write(body, 0, body.Length);
-						context.Response.Close();
-					}
-					catch (Exception) { }
-				}
-			});
-			server.Start();
+			HttpListener listener = Example.Site.Serve(pages, out string root);
 			try
 			{
 				TaskSiteMapGenerateClient.Execute(new BatchLog(), root);
