@@ -59,9 +59,10 @@ namespace Tests
 			SeedEvent(601, BusinessConstants.EventType.OPEN, parentId: 600);
 			SeedEvent(602, BusinessConstants.EventType.OPEN, parentId: 600);
 
-			Assert.True(BusinessEventClient.SaveProjectMemberRegistration(10, 601, propagation: true));
+			Assert.True(BusinessEventClient.SaveProjectMemberRegistration(10, 601, assignerId: 10, propagation: true));
 
 			Assert.Equal(BusinessConstants.EventRegistrationStatus.ACCEPTED, BusinessEvent.GetEventRegistrationByEvent(10, 600)?.Status);
+			Assert.Equal(10, BusinessEvent.GetEventRegistrationByEvent(10, 600).AssignerId);
 			Assert.Null(BusinessEvent.GetEventRegistrationByEvent(10, 602));
 		}
 	}

@@ -203,6 +203,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Job10_MemberWithoutKeyIsFoundByEmailAndName()
+		{
+			SeedSync();
+			BusinessMember.Get(1).ApiConsumerExtId = null;
+			PlatformData.Consumers.Add(new EntityConsumer { ConsumerId = 1 });
+			Contact("41");
+
+			Assert.Equal(1, BusinessProjectMember_PostProcess.UpdateEfficyMember<object>(1));
+
+			Assert.Equal("41", BusinessMember.Get(1).ApiConsumerExtId);
+		}
+
+		[Fact]
 		public void Job11_SaveProfilPushesTheProfileToTheCrm()
 		{
 			Seed.Reset();

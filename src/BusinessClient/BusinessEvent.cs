@@ -174,24 +174,24 @@ namespace BusinessClient
 										EntityEventRegistration existingRegistration = BusinessEvent.GetEventRegistrationByEvent(projectMemberId, eventModel.ParentId.Value);
 										if (existingRegistration?.Status != status && (nbEvents == 1 || (status == BusinessConstants.EventRegistrationStatus.ACCEPTED)))
 										{
-											SaveProjectMemberRegistration(projectMemberId, eventModel.ParentId.Value, status: status, propagation: false, updateLinkedSession: false);
+											SaveProjectMemberRegistration(projectMemberId, eventModel.ParentId.Value, status: status, assignerId: assignerId, propagation: false, updateLinkedSession: false, IsStateless: IsStateless);
 										}
 										else if (existingRegistration?.Status != BusinessConstants.EventRegistrationStatus.REFUSED && nbEventsAccepted == 0)
 										{
 
-											SaveProjectMemberRegistration(projectMemberId, eventModel.ParentId.Value, status: BusinessConstants.EventRegistrationStatus.REFUSED, propagation: false, updateLinkedSession: false);
+											SaveProjectMemberRegistration(projectMemberId, eventModel.ParentId.Value, status: BusinessConstants.EventRegistrationStatus.REFUSED, assignerId: assignerId, propagation: false, updateLinkedSession: false, IsStateless: IsStateless);
 										}
 
 										if (updateLinkedSession != null && updateLinkedSession.Value)
 											BusinessEvent.GetByParentId(eventModel.ParentId.Value).Where(x => x.MessageId != eventModel.MessageId).ToList().ForEach(
-												x => SaveProjectMemberRegistration(projectMemberId, x.MessageId, status: status, propagation: false, updateLinkedSession: false));
+												x => SaveProjectMemberRegistration(projectMemberId, x.MessageId, status: status, assignerId: assignerId, propagation: false, updateLinkedSession: false, IsStateless: IsStateless));
 									}
 								}
 								else if (BusinessEvent.GetByParentId(eventId).Any() && isSpoc)
 								{
 									// Pour les dispositifs et promotion, on met à jour les statuts des sessions
 									BusinessEvent.GetByParentId(eventId).ForEach(
-										x => SaveProjectMemberRegistration(projectMemberId, x.MessageId, status: status, propagation: false, updateLinkedSession: false));
+										x => SaveProjectMemberRegistration(projectMemberId, x.MessageId, status: status, assignerId: assignerId, propagation: false, updateLinkedSession: false, IsStateless: IsStateless));
 								}
 							}
 

@@ -279,6 +279,7 @@ namespace BusinessClient
                     }
 
                     apiEfficy.Logout();
+                    return postResult;
                 }
             }
 
