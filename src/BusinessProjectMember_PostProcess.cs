@@ -109,11 +109,11 @@ namespace BusinessClient
 
             if (privateOwner)
             {
-                Entities.EntityOrganization organizationLocalAuthority = BusinessOrganization.GetByExtId("JALTAREL_PARTICULIERS", model.ProjectId);
+                Entities.EntityOrganization organizationPrivateOwner = BusinessOrganization.GetByExtId("JALTAREL_PARTICULIERS", model.ProjectId);
 
-                if (organizationLocalAuthority != null)
+                if (organizationPrivateOwner != null)
                 {
-                    BusinessOrganization.AddProjectMember(projectMember.PMemberId, organizationLocalAuthority.OrganizationId, false);
+                    BusinessOrganization.AddProjectMember(projectMember.PMemberId, organizationPrivateOwner.OrganizationId, false);
                 }
             }
         }

@@ -149,12 +149,12 @@ namespace BusinessClient
 
 
 
-                var userOragnization = projectMember.Organizations;
+                var userOrganizations = projectMember.Organizations;
                 var newOrganization = BusinessOrganization.GetByExtId(associationId, project.ProjectId, "");
                 //if user affiliated to a known association
                 if (newOrganization != null)
                 {
-                    foreach (EntityOrganization organization in userOragnization)
+                    foreach (EntityOrganization organization in userOrganizations)
                     {
                         BusinessOrganization.RemoveProjectMember(organization.OrganizationId, projectMember.PMemberId, true);
                     }
@@ -334,9 +334,9 @@ namespace BusinessClient
             }
             if (success)
             {
-                string difficyId = response.key.ToString();
-                BusinessConsumer.SetExternalId(BusinessCommon.Consumer == null ? CfgVar.ConsumerId : BusinessCommon.Consumer.ConsumerId, pMember.MemberId, difficyId);
-                WriteAlphaLog("Efficy Account with key :" + difficyId + " created", false, null, HttpStatusCode.OK.ToString());
+                string efficyId = response.key.ToString();
+                BusinessConsumer.SetExternalId(BusinessCommon.Consumer == null ? CfgVar.ConsumerId : BusinessCommon.Consumer.ConsumerId, pMember.MemberId, efficyId);
+                WriteAlphaLog("Efficy Account with key :" + efficyId + " created", false, null, HttpStatusCode.OK.ToString());
             }
             return success;
         }

@@ -31,10 +31,10 @@ namespace BusinessClient
                 if (url.link.ToLower().Contains("/themes/index/"))
                 {
                     string[] splitUrl = url.link.Split('/');
-                    int resourceId;
-                    if (int.TryParse(splitUrl[splitUrl.Length - 1], out resourceId))
+                    int themeId;
+                    if (int.TryParse(splitUrl[splitUrl.Length - 1], out themeId))
                     {
-                        var resources = BusinessResource.GetAllByThemeId(resourceId);
+                        var resources = BusinessResource.GetAllByThemeId(themeId);
                         if (resources.Count() ==0 || resources.All(r=> BusinessResource.GetExtProp("guestaccess",r.IdeaId)!="true"))
                         {
                             GlobalList.RemoveAt(i);
