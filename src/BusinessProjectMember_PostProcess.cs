@@ -22,7 +22,6 @@ namespace BusinessClient
     {
         public static EntityPMember Register<T>(EntityPMember projectMember, EditorForRegister model)
         {
-            _ = BusinessCommon.CurrentCulture;
             if (projectMember.PMemberId > 0)
             {
                 try

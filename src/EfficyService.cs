@@ -254,7 +254,7 @@ namespace BusinessClient
         public static bool SendAccountInfosToEfficy(EntityPMember pMember, string firstName, string lastName, string email,string gender,string userType)
         {
             bool success = false;
-            ApiEfficy efficyApi = new ApiEfficy(BusinessConfigurationClient.EfficyApiUrl, BusinessConfigurationClient.EfficyApiKey); ;
+            ApiEfficy efficyApi = new ApiEfficy(BusinessConfigurationClient.EfficyApiUrl, BusinessConfigurationClient.EfficyApiKey);
             try
             {
                 List<Users> responseSearch = efficyApi.GetUserByEmailAndFirstNameAndLastName(email,firstName, lastName).Result;
