@@ -24,7 +24,7 @@ namespace Example
 	{
 		static ClassExtProp Prop(string key, string value) { return new ClassExtProp { Key = key, Value = value }; }
 
-		static void Print(int job, string name, string result) { Console.WriteLine($"job {job,2} {name}: {result}"); }
+		static void Print(string name, string result) { Console.WriteLine($"{name}: {result}"); }
 
 		static string Props(int pmId, params string[] keys) { return string.Join(", ", keys.Select(k => k + "=" + BusinessProjectMember.GetExtProp(pmId, k))); }
 
@@ -61,24 +61,24 @@ namespace Example
 				Demand = new VMDropDownList { Value = "Question" }
 			}, tempData);
 			EntityEmailAsynchrone mail = PlatformData.Outbox.Last();
-			Print(1, "contact form", $"'{mail.Body}' to {mail.To}, parameters '{mail.Parameters}', attachments {string.Join(" ", mail.Attachments.Keys)}");
+			Print("contact form", $"'{mail.Body}' to {mail.To}, parameters '{mail.Parameters}', attachments {string.Join(" ", mail.Attachments.Keys)}");
 
-			Print(3, "organisation tree", string.Join(" ", BusinessOrganizationClient.GetOrganizationAndChildrensByExternalId("SIEGE", 1).Select(x => x.ExtId)));
+			Print("organisation tree", string.Join(" ", BusinessOrganizationClient.GetOrganizationAndChildrensByExternalId("SIEGE", 1).Select(x => x.ExtId)));
 
 			BusinessCommon.CurrentPMember = BusinessProjectMember.Get(11);
-			Print(4, "member checks", $"in NORD {BusinessProjectMemberClient.IsInOrganization("NORD")}, disabled by Efficy {BusinessProjectMemberClient.IsDisabledByEfficy()}");
+			Print("member checks", $"in NORD {BusinessProjectMemberClient.IsInOrganization("NORD")}, disabled by Efficy {BusinessProjectMemberClient.IsDisabledByEfficy()}");
 
 			SSO.UpdateAccount(BusinessProjectMember.Get(12), new List<string> { "grp-lyon" });
-			Print(5, "SSO groups", "Louis is now in " + Orgs(12));
+			Print("SSO groups", "Louis is now in " + Orgs(12));
 
 			BusinessCommon.CurrentProjectId = 1;
 			string guestThemes = string.Join(" ", BusinessTagClient.GetCustomThemesWithContents().Select(x => x.ExtId));
 			BusinessCommon.CurrentMember = BusinessMember.Get(2);
 			BusinessCommon.CurrentProject = BusinessProject.Get(1);
 			string memberThemes = string.Join(" ", BusinessTagClient.GetCustomThemesWithContents().Select(x => x.ExtId));
-			Print(6, "themes and tags", $"guest: {guestThemes}; member: {memberThemes}; tag SYS_AIDES = {BusinessTagClient.GetTagId("SYS_AIDES")}");
+			Print("themes and tags", $"guest: {guestThemes}; member: {memberThemes}; tag SYS_AIDES = {BusinessTagClient.GetTagId("SYS_AIDES")}");
 
-			Print(7, "Efficy status names", $"Salarié -> {EfficyStatusMapper.GetByValue("Salarié")}, VOLUNTEER -> {EfficyStatusMapper.GetByKey("VOLUNTEER")}, {EfficyStatusMapper.List().Count} statuses");
+			Print("Efficy status names", $"Salarié -> {EfficyStatusMapper.GetByValue("Salarié")}, VOLUNTEER -> {EfficyStatusMapper.GetByKey("VOLUNTEER")}, {EfficyStatusMapper.List().Count} statuses");
 
 			BusinessProjectMember_PostProcess.Register<object>(BusinessProjectMember.Get(14), new EditorForRegister
 			{
@@ -90,42 +90,42 @@ namespace Example
 				City = new VMDropDownList { Value = "Lyon" },
 				Job = new VMDropDownList { Value = "Architecte" }
 			});
-			Print(8, "registration", $"{Props(14, "SYS_City", "SYS_USER_BRANCHE")}; {LastMail()}; jobs {string.Join(" ", BusinessExtPropDefValue.GetValues(1, true).Select(x => x.Value))}; in {Orgs(14)}; disabled {BusinessProjectMember.Get(14).IsDisabled}");
+			Print("registration", $"{Props(14, "SYS_City", "SYS_USER_BRANCHE")}; {LastMail()}; jobs {string.Join(" ", BusinessExtPropDefValue.GetValues(1, true).Select(x => x.Value))}; in {Orgs(14)}; disabled {BusinessProjectMember.Get(14).IsDisabled}");
 
 			BusinessProjectMember_PostProcess.PostActivateAccountBusinessLogic<object>(14);
-			Print(9, "activation to Efficy", $"{Contact(BusinessMember.Get(5).ApiConsumerExtId)}; member external id {BusinessMember.Get(5).ApiConsumerExtId}");
+			Print("activation to Efficy", $"{Contact(BusinessMember.Get(5).ApiConsumerExtId)}; member external id {BusinessMember.Get(5).ApiConsumerExtId}");
 
 			BusinessProjectMember_PostProcess.UpdateEfficyMember<object>(2);
-			Print(10, "sync from Efficy", $"{Props(11, "SYS_Status", "SYS_JOB", "SYS_MissionArea", "SYS_USER_BRANCHE")}; in {Orgs(11)}; e-mail {BusinessMember.Get(2).Email}; {LastMail()}");
+			Print("sync from Efficy", $"{Props(11, "SYS_Status", "SYS_JOB", "SYS_MissionArea", "SYS_USER_BRANCHE")}; in {Orgs(11)}; e-mail {BusinessMember.Get(2).Email}; {LastMail()}");
 
 			BusinessProjectMember.SetExtProp("SYS_Linkedin", "linkedin.com/in/ana-martin", 11);
 			bool saved = BusinessProjectMember_PostProcess.SaveProfil<object>(11);
-			Print(11, "profile to Efficy", $"{saved}: {Contact("41")}");
+			Print("profile to Efficy", $"{saved}: {Contact("41")}");
 
 			BusinessProjectMember_PostProcess.DisableByAdmin<object>(11);
-			Print(12, "disable in Efficy", Contact("41"));
+			Print("disable in Efficy", Contact("41"));
 
 			BusinessResource_PostProcess.Save<object>(BusinessResource.Get(100));
 			BusinessResource_PostProcess.SendToPortal<object>(101);
-			Print(13, "resource visibility", string.Join("; ", new[] { 100, 101 }.Select(id => $"{id}: individuals {BusinessResource.GetExtProp("SYS_VISIBLE_INDIVIDUALS", id)}, communities {BusinessResource.GetExtProp("SYS_VISIBLE_COMMUNITIES", id)}")));
+			Print("resource visibility", string.Join("; ", new[] { 100, 101 }.Select(id => $"{id}: individuals {BusinessResource.GetExtProp("SYS_VISIBLE_INDIVIDUALS", id)}, communities {BusinessResource.GetExtProp("SYS_VISIBLE_COMMUNITIES", id)}")));
 
 			BatchLog log = TaskSiteMapGenerateClient.Execute(new BatchLog(), root);
 			site.Stop();
 			XNamespace ns = "http://www.sitemaps.org/schemas/sitemap/0.9";
-			Print(14, "sitemap", string.Join(" ", XDocument.Load("sitemap.xml").Descendants(ns + "loc").Select(x => x.Value)) + " " + string.Join(" ", log.Lines));
+			Print("sitemap", string.Join(" ", XDocument.Load("sitemap.xml").Descendants(ns + "loc").Select(x => x.Value)) + " " + string.Join(" ", log.Lines));
 
 			TaskDisableInactifAccount.Execute(new BatchLog());
-			Print(15, "inactive accounts", string.Join(", ", PlatformData.ProjectMembers.Where(x => x.ProjectId == 1).Select(x => $"{x.PMemberId} disabled {x.IsDisabled}")));
+			Print("inactive accounts", string.Join(", ", PlatformData.ProjectMembers.Where(x => x.ProjectId == 1).Select(x => $"{x.PMemberId} disabled {x.IsDisabled}")));
 
 			log = TaskPushToPortalDocumentDatabase.Execute(new BatchLog());
-			Print(16, "documents to portal", string.Join(" ", log.Lines));
+			Print("documents to portal", string.Join(" ", log.Lines));
 
 			HttpContext.Current = new HttpContext(new HttpRequest("", root + "/", ""), new HttpResponse(TextWriter.Null));
 			BusinessCommon.CurrentPMember = BusinessProjectMember.Get(10);
 			bool registered = BusinessEventClient.SaveProjectMemberRegistration(12, 500);
 			BusinessEventClient.SaveProjectMemberRegistration(12, 601, propagation: true);
 			HttpContext.Current = null;
-			Print(2, "event registration", $"{registered}: event 500 {BusinessEvent.GetEventRegistrationByEvent(12, 500).Status}, {LastMail()}; session 601 {BusinessEvent.GetEventRegistrationByEvent(12, 601).Status}, programme 600 {BusinessEvent.GetEventRegistrationByEvent(12, 600)?.Status}");
+			Print("event registration", $"{registered}: event 500 {BusinessEvent.GetEventRegistrationByEvent(12, 500).Status}, {LastMail()}; session 601 {BusinessEvent.GetEventRegistrationByEvent(12, 601).Status}, programme 600 {BusinessEvent.GetEventRegistrationByEvent(12, 600)?.Status}");
 			return 0;
 		}
 

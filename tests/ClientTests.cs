@@ -27,7 +27,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job1_ContactFormSendsTemplateWithFieldsAndAttachments()
+		public void ContactFormSendsTemplateWithFieldsAndAttachments()
 		{
 			Seed.Reset();
 			PlatformData.EmailTemplates.Add(new EntityEmail { ProjectId = 1, Code = "CONTACT_FORM", Body = "contact body" });
@@ -47,7 +47,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job1_WithoutTemplateTheXmlTemplateIsUsed()
+		public void WithoutTemplateTheXmlTemplateIsUsed()
 		{
 			Seed.Reset();
 
@@ -59,7 +59,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job3_OrganizationTreeHoldsTheSiegeAndItsChildren()
+		public void OrganizationTreeHoldsTheSiegeAndItsChildren()
 		{
 			Seed.Reset();
 			Seed.Organization(1, "SIEGE");
@@ -75,7 +75,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job4_MemberChecksReadTheCurrentMember()
+		public void MemberChecksReadTheCurrentMember()
 		{
 			Seed.Reset();
 			EntityPMember pm = Seed.Member(10, 1);
@@ -92,7 +92,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job5_SsoMovesTheMemberIntoTheOrganizationsOfItsGroups()
+		public void SsoMovesTheMemberIntoTheOrganizationsOfItsGroups()
 		{
 			Seed.Reset();
 			EntityPMember pm = Seed.Member(10, 1);
@@ -109,7 +109,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job5_WithoutGroupTheMemberWaits()
+		public void WithoutGroupTheMemberWaits()
 		{
 			Seed.Reset();
 			EntityPMember pm = Seed.Member(10, 1);
@@ -123,7 +123,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job6_ThemesForAGuestOrTheMemberAndTagIds()
+		public void ThemesForAGuestOrTheMemberAndTagIds()
 		{
 			Seed.Reset();
 			PlatformData.Themes.Add(new EntityTag { TagId = 7, ProjectId = 1, ExtId = "SYS_CULTURE" });

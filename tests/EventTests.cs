@@ -28,7 +28,7 @@ namespace Tests
 		[InlineData(BusinessConstants.EventType.OPEN, null, BusinessConstants.EventRegistrationStatus.ACCEPTED, BusinessConstants.Emails.EmailEventType.ACCEPTED)]
 		[InlineData(BusinessConstants.EventType.REQUEST, null, BusinessConstants.EventRegistrationStatus.PENDING, BusinessConstants.Emails.EmailEventType.REQUEST)]
 		[InlineData(BusinessConstants.EventType.OPEN, "true", BusinessConstants.EventRegistrationStatus.ACCEPTED, null)]
-		public void Job2_RegistersTheMemberAndSendsTheStatusEmail(string eventType, string doNotSendEmail, string status, string emailType)
+		public void RegistersTheMemberAndSendsTheStatusEmail(string eventType, string doNotSendEmail, string status, string emailType)
 		{
 			SeedMembers();
 			SeedEvent(500, eventType);
@@ -52,7 +52,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job2_StatusOfASessionIsCarriedToItsProgramme()
+		public void StatusOfASessionIsCarriedToItsProgramme()
 		{
 			SeedMembers();
 			SeedEvent(600, BusinessConstants.EventType.OPEN, modalityType: SystemTagType.Session);

@@ -40,7 +40,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job8_RegisterStoresTheProfileAndDisablesUntilActivation()
+		public void RegisterStoresTheProfileAndDisablesUntilActivation()
 		{
 			SeedRegistration();
 			EntityPMember pm = BusinessProjectMember.Get(10);
@@ -62,7 +62,7 @@ namespace Tests
 		[InlineData(true, false, "particulier")]
 		[InlineData(false, true, "collectivité")]
 		[InlineData(false, false, null)]
-		public void Job8_BranchFollowsTheRegisterForm(bool privateOwner, bool localAuthority, string branch)
+		public void BranchFollowsTheRegisterForm(bool privateOwner, bool localAuthority, string branch)
 		{
 			SeedRegistration();
 
@@ -72,7 +72,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job8_AnExistingJobValueIsNotAddedTwice()
+		public void AnExistingJobValueIsNotAddedTwice()
 		{
 			SeedRegistration();
 			BusinessExtPropDefValue.AddValue(4, "Architecte");
@@ -92,7 +92,7 @@ namespace Tests
 		[Theory]
 		[InlineData(true)]
 		[InlineData(false)]
-		public void Job9_ActivationUpdatesOrCreatesTheCrmContact(bool contactExists)
+		public void ActivationUpdatesOrCreatesTheCrmContact(bool contactExists)
 		{
 			Seed.Reset();
 			Seed.Member(10, 1);
@@ -112,7 +112,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job9_AnErrorAnswerIsFalse()
+		public void AnErrorAnswerIsFalse()
 		{
 			Seed.Reset();
 			Seed.Member(10, 1, extId: "41");
@@ -129,7 +129,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job10_SyncCopiesTheVolunteerContact()
+		public void SyncCopiesTheVolunteerContact()
 		{
 			SeedSync();
 			User contact = Contact("41");
@@ -152,7 +152,7 @@ namespace Tests
 		[Theory]
 		[InlineData(false, true)]
 		[InlineData(true, false)]
-		public void Job10_EndedEmployeeContractDisablesUnlessRights(bool hasRights, bool disabled)
+		public void EndedEmployeeContractDisablesUnlessRights(bool hasRights, bool disabled)
 		{
 			SeedSync();
 			BusinessProjectMember.Get(10).HasRights = hasRights;
@@ -170,7 +170,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job10_ChangedEmailSendsResetAndUpdatesTheMember()
+		public void ChangedEmailSendsResetAndUpdatesTheMember()
 		{
 			SeedSync();
 			Contact("41", "new@test");
@@ -185,7 +185,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job10_MergedContactDisablesTheOldAccountAndKeepsTheNewKey()
+		public void MergedContactDisablesTheOldAccountAndKeepsTheNewKey()
 		{
 			SeedSync();
 			Seed.Member(20, 2, extId: "50");
@@ -203,7 +203,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job10_MemberWithoutKeyIsFoundByEmailAndName()
+		public void MemberWithoutKeyIsFoundByEmailAndName()
 		{
 			SeedSync();
 			BusinessMember.Get(1).ApiConsumerExtId = null;
@@ -216,7 +216,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job11_SaveProfilPushesTheProfileToTheCrm()
+		public void SaveProfilPushesTheProfileToTheCrm()
 		{
 			Seed.Reset();
 			Seed.Member(10, 1, extId: "41");
@@ -232,7 +232,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job12_DisableByAdminClearsTheAccountLink()
+		public void DisableByAdminClearsTheAccountLink()
 		{
 			Seed.Reset();
 			Seed.Member(10, 1, extId: "41");

@@ -12,7 +12,7 @@ namespace Tests
 		[InlineData(null, "true", "true")]
 		[InlineData("particulier", "true", "false")]
 		[InlineData("collectivité", "false", "true")]
-		public void Job13_SaveSetsVisibilityFromTheBranch(string branch, string individuals, string communities)
+		public void SaveSetsVisibilityFromTheBranch(string branch, string individuals, string communities)
 		{
 			Seed.Reset();
 			PlatformData.Resources.Add(new EntityIdea { IdeaId = 100, ProjectId = 1 });
@@ -25,7 +25,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job13_SendToPortalSavesTheResourceOrFails()
+		public void SendToPortalSavesTheResourceOrFails()
 		{
 			Seed.Reset();
 			PlatformData.Resources.Add(new EntityIdea { IdeaId = 100, ProjectId = 1 });

@@ -8,7 +8,7 @@ namespace Tests
 	public class StatusMapperTests
 	{
 		[Fact]
-		public void Job7_MapsOldAndNewStatusNames()
+		public void MapsOldAndNewStatusNames()
 		{
 			Assert.Equal(6, EfficyStatusMapper.List().Count);
 			Assert.Equal("EMPLOYEE", EfficyStatusMapper.GetByValue("Salarié"));

@@ -16,7 +16,7 @@ namespace Tests
 	public class TaskTests
 	{
 		[Fact]
-		public void Job14_SitemapKeepsGuestResourcesOnly()
+		public void SitemapKeepsGuestResourcesOnly()
 		{
 			Seed.Reset();
 			PlatformData.Resources.Add(new EntityIdea { IdeaId = 5, ThemeId = 1, Url = "/resource/5/guide/", ExtendedProperties = { new ClassExtProp { Key = "guestaccess", Value = "true" } } });
@@ -59,7 +59,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job15_DisablesInactiveAccounts()
+		public void DisablesInactiveAccounts()
 		{
 			SeedAccounts();
 			Account(1, 400);
@@ -73,7 +73,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job15_OrganisationFilterKeepsOtherAccounts()
+		public void OrganisationFilterKeepsOtherAccounts()
 		{
 			SeedAccounts();
 			Account(1, 400, orgId: 51);
@@ -85,7 +85,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job16_PushesHubDocumentsToThePortal()
+		public void PushesHubDocumentsToThePortal()
 		{
 			Seed.Reset();
 			PlatformData.Projects.Add(new EntityProject { ProjectId = 3, Kind = ProjectKind.Hub });
@@ -102,7 +102,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Job16_WithoutHubOrPortalLogsCritical()
+		public void WithoutHubOrPortalLogsCritical()
 		{
 			Seed.Reset();
 
